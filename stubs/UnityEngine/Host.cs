@@ -190,7 +190,7 @@ namespace UnityEngine
             if (o is GameObject g)
             {
                 foreach (Transform ch in g.transform.children.ToArray()) DestroyNow(ch.gameObject);
-                foreach (Component c in g.components.ToArray()) DestroyNow(c);
+                foreach (Component c in g.components.ToArray()) if (c is Transform) c.destroyed = true; else DestroyNow(c);
                 g.destroyed = true;
                 g.transform.parent?.children.Remove(g.transform);
                 objects.Remove(g);
@@ -328,7 +328,7 @@ namespace UnityEngine
                 foreach (object x in list) n.Add(CopyValue(x, map));
                 return n;
             }
-            if (t.IsClass && t.IsSerializable && t.Assembly != typeof(string).Assembly && !(v is Delegate))
+            if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(string).Assembly && !(v is Delegate))
             {
                 object n = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
                 Remap(n, map);
