@@ -14,16 +14,25 @@ public class LicenseKeyTests : World
         return key;
     }
 
-    [Fact]
-    public void WithoutAStoredKeyTheGameIsLockedAndAWrongKeyIsRefused()
+    [Theory]
+    [InlineData(-1, "wrong")]
+    [InlineData(1, "")]
+    public void WithoutAStoredKeyTheGameIsLockedAndAWrongKeyIsRefused(int stored, string typed)
     {
+        if (stored >= 0) PlayerPrefs.SetInt("M", stored);
         LicenseKey key = Gate();
         Host.Frame();
         Assert.True(key.NotLicenced);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(key.LicensePanel.Fade);
 
-        key.inputField.text = "wrong";
+        float time = Time.time;
+        key.inputField.text = typed;
+        for (int i = 0; i < 30; i++)
+        {
+            Host.Frame();
+            Assert.Equal((0f, time, false, Color.red), (Time.timeScale, Time.time, key.LicensePanel.Fade, key.inputField.color));
+        }
         key.Enter();
         Host.Run(1f);
         Assert.True(key.NotLicenced);
