@@ -43,6 +43,7 @@ public class CarJointControl : MonoBehaviour
             else if (CarMagnitude > 2)
             {
                 b = Mathf.Lerp(b, MinMaxValue.x, (Dump / 4) * (CarMagnitude / 2) * Time.deltaTime);// close door
+                transform.localEulerAngles = new Vector3(0, 0, b);
                 if (transform.localEulerAngles.z <= MinMaxValue.x + 0.5f)
                 {
                     Door = false;

@@ -272,6 +272,7 @@ public class PlayerVehicle : MonoBehaviour
                 {
                     isDriving = false;
                     carSetup.car = null;
+                    status = GetIntoStatus.Null;
                 }
 
 
