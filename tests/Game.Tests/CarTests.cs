@@ -102,14 +102,17 @@ public class CarTests : World
         Assert.Equal(Status.Null, v.status);
     }
 
-    [Fact]
-    public void GettingOutFastDivesThenRagdollsAndStopsTheCarLater()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void GettingOutFastOrOffTheGroundDivesThenRagdollsAndStopsTheCarLater(bool airborne)
     {
         Seat();
-        Input.SetButton("W", true);
+        Input.SetButton("W", !airborne);
+        r.ground.SetActive(!airborne);
         Host.Run(2);
         Input.SetButton("W", false);
-        Assert.True(car.currentSpeed > 15);
+        Assert.True(airborne ? !v.carSetup.isGrounded : car.currentSpeed > 15);
         Rig.Press("F");
         Assert.True(r.anim.GetNextAnimatorStateInfo(0).IsName("CarDive"));
         Assert.True(r.ragdollAnim.GetCurrentAnimatorStateInfo(0).IsName("CarDive"));
