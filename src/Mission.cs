@@ -322,7 +322,6 @@ public class Mission : MonoBehaviour
         }
         else if (m1Route == 1)
         {
-            // Unlike the other states, this one does not end at the player.
             RouteRenderer.positionCount = 12;
 
 
@@ -338,6 +337,7 @@ public class Mission : MonoBehaviour
             RouteRenderer.SetPosition(8, R8.position);
             RouteRenderer.SetPosition(9, R9.position);
             RouteRenderer.SetPosition(10, R10.position);
+            RouteRenderer.SetPosition(11, player.transform.position);
 
         }
         else if (m1Route == 2)
