@@ -185,7 +185,6 @@ public class HUDManager : MonoBehaviour
 
         //limit earn money animation range
         CurrentMoney = Mathf.Lerp(CurrentMoney, smoothMoney, SmoothMoneyChanges * Time.deltaTime);
-        CurrentMoney = Mathf.Round(CurrentMoney);
         moneySting = CurrentMoney.ToString("0");
         if (MoneyText)
         {
@@ -516,6 +515,7 @@ public class HUDManager : MonoBehaviour
             string temp = headerDial.text.Remove(dialIndex);
             headerDial.text = temp;
             dialString = temp;
+            foreach (Text t in NumText) t.text = temp;
         }
     }
 
