@@ -4,6 +4,7 @@ namespace UnityEngine.AI
 {
     public class NavMeshAgent : Behaviour
     {
+        const float Arrived = 1e-4f; // float slack: an agent stopped at stoppingDistance counts as there
         bool path;
 
         public float speed { get; set; } = 3.5f;
@@ -28,7 +29,7 @@ namespace UnityEngine.AI
         public void Resume() => isStopped = false;
 
         static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
-        float Remaining(float dist) => dist <= stoppingDistance ? 0f : dist;
+        float Remaining(float dist) => dist <= stoppingDistance + Arrived ? 0f : dist;
 
         internal override void EngineUpdate(float dt)
         {
@@ -36,7 +37,7 @@ namespace UnityEngine.AI
             if (!path) return;
             Vector3 to = Flat(destination - transform.position);
             float dist = to.magnitude;
-            if (!isStopped && dist > stoppingDistance && dt > 0f)
+            if (!isStopped && dist > stoppingDistance + Arrived && dt > 0f)
             {
                 float step = Mathf.Min(speed * dt, dist - stoppingDistance);
                 Vector3 dir = to / dist;
