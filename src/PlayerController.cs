@@ -1288,13 +1288,13 @@ public class PlayerController : MonoBehaviour {
             _helper.ragdolled = false;
             standOnce = false;
             // loseControl stays true for another 0.1 s after the controller is re-enabled, so
-            // RagdollManager must see loseOnce already true to avoid re-entering the ragdoll
-            // branch in the meantime.
+            // loseOnce is cleared below before the wait, or RagdollManager would re-enter the
+            // ragdoll branch in the meantime.
             loseOnce = true;
             _characterController.enabled = true;
 
 
-            loseOnce = true;
+            loseOnce = false;
             yield return new WaitForSeconds(0.1f);
             yield return new WaitForSeconds(0);
             _characterController.enabled = true;
