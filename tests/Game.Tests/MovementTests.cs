@@ -6,17 +6,10 @@ public class MovementTests : World
     static float Yaw(PlayerRig r) => r.root.transform.eulerAngles.y;
     static float InputY(PlayerRig r) => r.anim.GetFloat("InputY");
 
-    static PlayerRig Ready()
-    {
-        PlayerRig r = Rig.Player();
-        Host.Run(0.5f);
-        return r;
-    }
-
     [Fact]
     public void StickWalksShiftRunsAndDoubleShiftJumpsAndLands()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         r.joystick.Hold(new Vector2(0, 1));
         Host.Run(0.25f);
         Assert.InRange(InputY(r), 0.2f, 0.4f);
@@ -50,7 +43,7 @@ public class MovementTests : World
     [InlineData(-1f, 270f, 340f)]
     public void SideStickTurnsThePlayerTowardTheCameraSide(float x, float min, float max)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         r.joystick.Hold(new Vector2(x, 0));
         Host.Run(1f);
         Assert.InRange(Yaw(r), min, max);
@@ -61,7 +54,7 @@ public class MovementTests : World
     [InlineData(0f, false)]
     public void ShiftRunsOnlyWhileMovingForward(float stick, bool runs)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         r.joystick.Hold(new Vector2(0, stick));
         Input.SetButton("LeftShift", true);
         Host.Run(1f);
@@ -75,7 +68,7 @@ public class MovementTests : World
     [InlineData(0.1f, true, false)]
     public void TwoShiftTapsWithinAThirdOfASecondJumpUnlessAiming(float gap, bool aiming, bool jumps)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         r.player.isAiming = aiming;
         Rig.Press("LeftShift"); Host.Run(gap); Rig.Press("LeftShift");
         Host.Run(0.2f);
@@ -85,7 +78,7 @@ public class MovementTests : World
     [Fact]
     public void SeaTriggerSwimsAfterTheGuardAndAgainOnlyAfterItOnReentry()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         var sea = Rig.Add<Trigger>("Sea");
         var scene = Rig.Add<SceneManagers>("SceneManagers");
         (scene.SeaTrigger, scene.WaterWaveTrigger, scene.player, scene.WaterRing) = (sea, Rig.Add<Trigger>("Waves"), r.player, Rig.Obj("Ring"));
@@ -112,7 +105,7 @@ public class MovementTests : World
     [InlineData(false)]
     public void NoMovementInAVehicleOrWithoutControl(bool vehicle)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         if (vehicle) r.player.isUsingVehicle = true; else r.player.loseControl = true;
         r.joystick.Hold(Vector2.one);
         Host.Run(1f);

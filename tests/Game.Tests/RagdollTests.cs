@@ -3,13 +3,6 @@ using Xunit;
 
 public class RagdollTests : World
 {
-    static PlayerRig Ready()
-    {
-        PlayerRig r = Rig.Player();
-        Host.Run(0.5f);
-        return r;
-    }
-
     static void Drop(PlayerRig r, float below) => r.ground.transform.position = r.hips.position + Vector3.down * (below + 0.5f);
 
     static void FallAndLand(PlayerRig r)
@@ -28,7 +21,7 @@ public class RagdollTests : World
     [Fact]
     public void FallRagdollsThenTheStillBodyStandsUpAndControlReturns()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         Drop(r, 20);
         Host.Frame();
         Assert.True(r.player.loseControl);
@@ -53,7 +46,7 @@ public class RagdollTests : World
     [InlineData(4.5f, 5f, false)]
     public void ControlIsLostOnlyHighAboveGroundBeyondTheSphereCheck(float below, float ragdollDistance, bool lost)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         r.player.RagdollDistance = ragdollDistance;
         Drop(r, below);
         Host.Frame();
@@ -65,7 +58,7 @@ public class RagdollTests : World
     [InlineData(90f, "StandFront")]
     public void GetUpAnimationFollowsTheHipsFacing(float pitch, string state)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         FallAndLand(r);
         r.hips.transform.eulerAngles = new Vector3(pitch, 0, 0);
         Host.Run(2.6f);
@@ -75,7 +68,7 @@ public class RagdollTests : World
     [Fact]
     public void DeadPlayerStaysDown()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         r.player.Health = -1;
         Host.Frame();
         Assert.True(r.player.died);
@@ -100,7 +93,7 @@ public class RagdollTests : World
     [InlineData(12f, false, false, 0f)]
     public void ContactAboveThreeWhileControlIsLostCostsRoundedSpeedOverOnePointFive(float speed, bool lost, bool invincible, float cost)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         r.player.loseControl = lost; r.player.Invincibility = invincible;
         Host.Frame();
         r.hips.SendMessage("OnCollisionEnter", Hit(Rig.Box("Rock", Vector3.forward, Vector3.one), speed));
@@ -114,7 +107,7 @@ public class RagdollTests : World
     [InlineData("NPC", 0, 0)]
     public void HardContactLeavesBloodDecalsParticlesAndSoundsPerContact(string tag, int decals, int splashes)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         GameObject plane = Rig.Obj("BloodPlane", null, default, false), splash = Rig.Obj("Splash", null, default, false), sound = Rig.Obj("Thud", null, default, false);
         sound.AddComponent<AudioSource>();
         var impact = r.hips.GetComponent<PlayerImpactCheck>();
@@ -145,7 +138,7 @@ public class RagdollTests : World
     [Fact]
     public void KillTriggerKnocksOverThePlayerAndRagdollsAnNpc()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         var kill = Rig.Add<KillOnTrigger>("Kill");
         BoxCollider npcBody = Rig.Box("Npc", Vector3.right * 5, Vector3.one);
         npcBody.tag = "NPC";
@@ -161,7 +154,7 @@ public class RagdollTests : World
     [Fact]
     public void WaterLiftsOnlyPlayerParts()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         var water = Rig.Add<WaterPhysics>("Sea");
         water.Pressure = 500;
         Rigidbody crate = Rig.Box("Crate", Vector3.right * 5, Vector3.one).gameObject.AddComponent<Rigidbody>();
@@ -182,7 +175,7 @@ public class RagdollTests : World
     [InlineData(1f, 3f, 5f, 0f, false)]
     public void ActiveRagdollSpringFollowsSpeedHeightAndConsciousness(float below, float speed, float consciousness, float spring, bool screams)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         r.player.loseControl = true;
         Host.Frame();
         Drop(r, below);

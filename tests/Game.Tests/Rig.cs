@@ -40,6 +40,13 @@ public static class Rig
     static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
     public static int Layer(string name) => LayerMask.NameToLayer(name);
     public static int Mask(params string[] names) { int m = 0; foreach (string n in names) m |= 1 << Layer(n); return m; }
+    // The player after half a second of frames: started and standing on the ground.
+    public static PlayerRig Ready()
+    {
+        PlayerRig r = Player();
+        Host.Run(0.5f);
+        return r;
+    }
     public static AudioClip Clip(string name, float seconds) => new AudioClip(name, seconds);
     // Holds a button (or key) down for one frame, runs that frame, and releases it.
     public static void Press(string button, float frame = 1f / 60f) { Input.SetButton(button, true); Host.Frame(frame); Input.SetButton(button, false); }

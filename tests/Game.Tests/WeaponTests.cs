@@ -7,17 +7,10 @@ public class WeaponTests : World
     static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
     static int Icon(PlayerRig r) => System.Array.FindIndex(r.icons, i => i.activeSelf);
 
-    static PlayerRig Ready()
-    {
-        PlayerRig r = Rig.Player();
-        Host.Run(0.5f);
-        return r;
-    }
-
     [Fact]
     public void WeaponButtonTakesTheRpgWhoseRocketFliesToTheAimAndBlasts()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         Rig.Box("Target", new Vector3(0, 1.5f, 30), new Vector3(10, 10, 1));
         Rig.Press("Weapon");
         Host.Run(0.4f);
@@ -68,7 +61,7 @@ public class WeaponTests : World
     [InlineData(1, 2.5f, true, false)]
     public void AimTogglesTwoSecondsAfterASwitchOnTheGroundOutsideSlotZero(int presses, float wait, bool airborne, bool aims)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         for (int i = 0; i < presses; i++) Rig.Press("Weapon");
         Host.Run(wait);
         if (airborne) { r.root.transform.position += Vector3.up * 2; Host.Frame(); }
@@ -79,7 +72,7 @@ public class WeaponTests : World
     [Fact]
     public void ShootBeforeTheReloadTimeFiresNothing()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         Rig.Press("Weapon");
         Host.Run(1f);
         Assert.False(r.rpg.rpg.RocketInRPG.activeSelf);
@@ -91,7 +84,7 @@ public class WeaponTests : World
     [Fact]
     public void RocketWithNothingAheadBlastsAfterFourSeconds()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         RPGBullet rocket = Object.Instantiate(r.rocket, new Vector3(0, 50, 0), Quaternion.identity).GetComponent<RPGBullet>();
         Host.Run(3.9f);
         Assert.Empty(All<ExplotionPhysics>());
@@ -107,7 +100,7 @@ public class WeaponTests : World
     [InlineData(9f, 50f)]
     public void BlastHurtsThePlayerByDistance(float distance, float health)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         Object.Instantiate(r.explosion, new Vector3(0, 0, distance), Quaternion.identity);
         Host.Run(0.5f);
         Assert.Equal(health, r.player.Health, 2);
@@ -130,7 +123,7 @@ public class WeaponTests : World
     [Fact]
     public void BlastRagdollsNpcsPushesPartsAndSetsOffNearCarsOnly()
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         var npc = Rig.Box("Npc", new Vector3(0, 1, 28), Vector3.one, "NPC").gameObject.AddComponent<NonPlayerControl>();
         npc.enabled = false;
         Rigidbody part = Rig.Box("NpcArm", new Vector3(0, 1, 32), Vector3.one * 0.3f, "NpcParts").gameObject.AddComponent<Rigidbody>();
@@ -149,7 +142,7 @@ public class WeaponTests : World
     [InlineData(30f, false)]
     public void WhizzPlaysOnceNearThePlayer(float distance, bool plays)
     {
-        PlayerRig r = Ready();
+        PlayerRig r = Rig.Ready();
         var wizz = Object.Instantiate(r.wizz, new Vector3(distance, 1, 0), Quaternion.LookRotation(Vector3.up)).GetComponent<BulletWizzTransform>();
         Host.Frame();
         Assert.Equal(plays, wizz.audioSound.isPlaying);
