@@ -496,7 +496,7 @@ public class PlayerController : MonoBehaviour {
             }
         }
 
-        if (_anim.GetBool("Grounded"))//ग्राउन्ड हो कि छैन हे 
+        if (_anim.GetBool("Grounded") && jumpCoolDown > 0.5f)//ग्राउन्ड हो कि छैन हे 
         {
             isJumping = false;
         }

@@ -7,7 +7,7 @@ public class MovementTests : World
     static float InputY(PlayerRig r) => r.anim.GetFloat("InputY");
 
     [Fact]
-    public void StickWalksShiftRunsAndDoubleShiftJumpsAndLands()
+    public void StickWalksShiftRunsAndDoubleShiftOrJumpButtonJumpsAndLands()
     {
         PlayerRig r = Rig.Ready();
         r.joystick.Hold(new Vector2(0, 1));
@@ -36,6 +36,17 @@ public class MovementTests : World
         Assert.True(r.controller.isGrounded);
         Assert.Equal(0f, r.root.transform.position.y, 2);
         Assert.False(r.player.isJumping);
+
+        // The Jump button: the take-off frame, still grounded, keeps the jump and its sideways carry.
+        r.joystick.Hold(new Vector2(1, 0));
+        Host.Run(1f);
+        float x = r.root.transform.position.x;
+        Rig.Press("Jump");
+        Host.Run(0.3f);
+        Assert.True(r.player.isJumping);
+        Host.Run(1.5f);
+        Assert.Equal((true, false), (r.controller.isGrounded, r.player.isJumping));
+        Assert.True(r.root.transform.position.x - x > 0.5f);
     }
 
     [Theory]
