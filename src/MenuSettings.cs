@@ -389,12 +389,16 @@ public class MenuSettings : MonoBehaviour
 
 
 	/// <summary>
-	/// Cycles through 1–5 by button press. The value saved is the one just applied, before
-	/// wrapping.
+	/// Cycles through 1–5 by button press, wrapping to 1 before applying. The value saved is the
+	/// one just applied.
 	/// </summary>
 	public void AudioMode()
 	{
 		audioMode++;
+		if(audioMode >= 6 || audioMode <= 0)
+        {
+            audioMode = 1;
+        }
 		PlayerPrefs.SetInt("AudioMode", audioMode);
 
 		if (audioMode == 1)
@@ -425,13 +429,6 @@ public class MenuSettings : MonoBehaviour
             AudioSettings.speakerMode = AudioSpeakerMode.Prologic;
 
 		}
-		
-		// Wrapping to 1 here means the next press selects 2, Stereo. Raw is reached only from a
-		// stored 0 or 6.
-		if(audioMode >= 6 || audioMode <= 0)
-        {
-            audioMode = 1;
-        }
 
 	}
 

@@ -118,9 +118,9 @@ public class SettingsTests : World
     }
 
     [Theory]
-    [InlineData(-1, "Surround Prologic Prologic Stereo Quad Surround", 4)]
+    [InlineData(-1, "Surround Prologic Raw Stereo Quad Surround", 4)]
     [InlineData(1, "Raw Stereo Quad", 3)]
-    public void AudioModeStepsFromTheSavedModeAsWritten(int saved, string modes, int last)
+    public void AudioModeCyclesAllFiveModesFromTheSavedMode(int saved, string modes, int last)
     {
         if (saved >= 0) PlayerPrefs.SetInt("AudioMode", saved);
         MenuSettings s = Build();
