@@ -58,7 +58,7 @@ public class CarImpact : MonoBehaviour
         // ExPl counts seconds since detonation. ExplodeNow runs every frame while it is at most
         // ExplotionPerFrame, so 0.2 s is about 12 frames at 60 fps.
         ExPl+= Time.deltaTime;
-        if(car.car.enabled)
+        if(car.car && car.car.enabled)
         {
             currentSpeed = car.car.CurrentSpeed/1.5f;
             // A negative speed becomes 0. The upper bound is the value itself, so there is no cap.
@@ -206,8 +206,8 @@ public class CarImpact : MonoBehaviour
         {
             foreach(Rigidbody rb in player.GetComponent<PlayerController>().bodyParts)
             {
-                player.GetComponent<PlayerController>().hips.AddExplosionForce(ExplotionForce*1.25f, transform.position, ExplodeRadius);
-                player.GetComponent<PlayerController>().hips.AddForce(Vector3.up * (ExplotionForce / 75), ForceMode.Impulse);
+                rb.AddExplosionForce(ExplotionForce*1.25f, transform.position, ExplodeRadius);
+                rb.AddForce(Vector3.up * (ExplotionForce / 75), ForceMode.Impulse);
             }
         }
 

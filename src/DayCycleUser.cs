@@ -65,6 +65,7 @@ public class DayCycleUser : MonoBehaviour {
         // Integer division: with 8 keys each key covers 45 degrees, so dayCycle 100 picks key 2.
         int colorRange = 360 / topGrad.colorKeys.Length;
         gradColorRange = Mathf.FloorToInt(dayCycle / colorRange);
+        gradColorRange = Mathf.Min(gradColorRange, topGrad.colorKeys.Length - 1);
 
         bottomColor = bottomGrad.colorKeys[gradColorRange].color;
         topColor = topGrad.colorKeys[gradColorRange].color;

@@ -125,8 +125,8 @@ public class ExplotionPhysics : MonoBehaviour
         {
             foreach (Rigidbody rb in player.GetComponent<PlayerController>().bodyParts)
             {
-                player.GetComponent<PlayerController>().hips.AddExplosionForce(ExplotionForce*1.5f, transform.position, ExplodeRadius);
-                player.GetComponent<PlayerController>().hips.AddForce(Vector3.up * (ExplotionForce / 85), ForceMode.Impulse);
+                rb.AddExplosionForce(ExplotionForce*1.5f, transform.position, ExplodeRadius);
+                rb.AddForce(Vector3.up * (ExplotionForce / 85), ForceMode.Impulse);
             }
         }
 

@@ -20,7 +20,7 @@ public class MenuSettings : MonoBehaviour
     private int resH;
 	private int resW;
 	private bool changeResolution;
-	private int currentScreenRes;
+	private int currentScreenRes = 100;
 
 
 
@@ -354,7 +354,7 @@ public class MenuSettings : MonoBehaviour
     {
 		
         // Inside the first second nothing is saved, but the screen is still resized using the last
-        // percentage.
+        // percentage, which is 100 (the native size) until the first Update sets it.
         if(coolDown > 1f)
 		{
 			PlayerPrefs.SetFloat("resolution", ResolutionSlider.value);

@@ -142,7 +142,7 @@ public class NonPlayerControl : MonoBehaviour
             _animEuphoria.GetComponent<RagdollGuide>().enabled = false;
         }
 
-        if (_anim.GetNextAnimatorStateInfo(0).IsName("ThalliHit") || _anim.GetNextAnimatorStateInfo(0).IsName("ThalliHit"))
+        if (_anim.GetNextAnimatorStateInfo(0).IsName("ThalliHit") || _anim.GetCurrentAnimatorStateInfo(0).IsName("ThalliHit"))
         {
             if (!loseControl)
             {
@@ -614,11 +614,11 @@ public class NonPlayerControl : MonoBehaviour
     //Attack2
     void Attack2()
     {
-        if (!targetToFight.GetComponent<Animator>().GetCurrentAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight") &&
+        Invoke("Attack1", Random.Range(3, 7.25f));
+        if (targetToFight && !targetToFight.GetComponent<Animator>().GetCurrentAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight") &&
                 !targetToFight.GetComponent<Animator>().GetNextAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight"))
         {
             attack2 = true;
-            Invoke("Attack1", Random.Range(3, 7.25f));
             CancelInvoke("Attack2");
         }
     }
@@ -632,7 +632,7 @@ public class NonPlayerControl : MonoBehaviour
     void HeadHit()
     {
         attack2 = false;
-        if (reachedToDestin)
+        if (reachedToDestin && targetToFight)
         {
             if (!targetToFight.GetComponent<Animator>().GetCurrentAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight") &&
                 !targetToFight.GetComponent<Animator>().GetNextAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight"))
@@ -658,7 +658,7 @@ public class NonPlayerControl : MonoBehaviour
     void HeadHitR()
     {
         attack2 = false;
-        if (reachedToDestin)
+        if (reachedToDestin && targetToFight)
         {
             if (!targetToFight.GetComponent<Animator>().GetCurrentAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight") &&
                 !targetToFight.GetComponent<Animator>().GetNextAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight"))
@@ -682,7 +682,7 @@ public class NonPlayerControl : MonoBehaviour
     void HeadHitL()
     {
         attack2 = false;
-        if (reachedToDestin)
+        if (reachedToDestin && targetToFight)
         {
             if (!targetToFight.GetComponent<Animator>().GetCurrentAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight") &&
                 !targetToFight.GetComponent<Animator>().GetNextAnimatorStateInfo(targetToFight.ActionLayer).IsTag("Fight"))

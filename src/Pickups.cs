@@ -19,8 +19,8 @@ public class Pickups : MonoBehaviour
     {
         if(ActivateMoneyPickup)
         {
-            // Sets the glow plane's world rotation to the zero quaternion every frame.
-            GlowPlane.transform.rotation = new Quaternion(0, 0, 0, 0);
+            // Keeps the glow plane's world rotation at identity every frame.
+            GlowPlane.transform.rotation = Quaternion.identity;
         }
     }
 

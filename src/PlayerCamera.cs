@@ -205,7 +205,7 @@ public class PlayerCamera : MonoBehaviour
             timescale = Mathf.Lerp(timescale, 0.4f, 0.05f);
             Time.timeScale = timescale;
             mainCam.GetComponent<CameraFilterPack_Color_GrayScale>().enabled = true;
-            mainCam.GetComponent<CameraFilterPack_Color_GrayScale>()._Fade = Mathf.Lerp(mainCam.GetComponent<CameraFilterPack_Color_GrayScale>()._Fade, 0.95f, 2.5f * Time.unscaledTime);
+            mainCam.GetComponent<CameraFilterPack_Color_GrayScale>()._Fade = Mathf.Lerp(mainCam.GetComponent<CameraFilterPack_Color_GrayScale>()._Fade, 0.95f, 2.5f * Time.unscaledDeltaTime);
             // Death resets the view cycle to the first mode.
             modes = 0;
         }

@@ -124,7 +124,7 @@ public class PlayerController : MonoBehaviour {
         if (isAiming)
         {
             _anim.SetLookAtWeight(AimWeight.x, AimWeight.y, AimWeight.y);
-            _anim.SetLookAtPosition(MainCamera.transform.forward * PistolAimOffset.z + MainCamera.right * PistolAimOffset.x + MainCamera.up * PistolAimOffset.y);
+            _anim.SetLookAtPosition(MainCamera.position + MainCamera.transform.forward * PistolAimOffset.z + MainCamera.right * PistolAimOffset.x + MainCamera.up * PistolAimOffset.y);
         }
     }
 	void Update () {
@@ -195,8 +195,8 @@ public class PlayerController : MonoBehaviour {
             hudManager.phoneState = HUDManager.PhoneState.Off;
             isUsingPhone = false;
             isAiming = false;
-            // Only the current slot is hidden, and that slot must not be null here or this throws.
-            weapons[CurrentWeapon].gameObject.SetActive(false);
+            // Only the current slot is hidden; an empty slot has nothing to hide.
+            if (weapons[CurrentWeapon] != null) { weapons[CurrentWeapon].gameObject.SetActive(false); }
             for (int i = 0; i < InHolder.Length; i++)
             {//कन्ट्रोल ब्लक भएमा वेपन बन्द गर्छ
                 InHolder[i].localRotation = HoldRot[i];
@@ -702,10 +702,10 @@ public class PlayerController : MonoBehaviour {
         if (isRunning) { runTimer += Time.deltaTime; }
         else
         {
-            // The idle timer is capped at 10 s so it drains back within a bounded time; above 5
-            // the Idle blend rises, below 2 it falls.
+            // Off the run the idle timer is held between 0 and 10 s, so it drains back and builds
+            // up again within a bounded time; above 5 the Idle blend rises, below 2 it falls.
             if (runTimer > 10) { runTimer = 10; }
-            runTimer -= Time.deltaTime;
+            runTimer = Mathf.Max(0, runTimer - Time.deltaTime);
         }
 
 

@@ -329,7 +329,7 @@ public class PlayerVehicle : MonoBehaviour
                         transform.SetParent(carSetup.car.SitPos.transform);
 
                         transform.localPosition = Vector3.Lerp(transform.localPosition, Vector3.zero, SmoothPosRot.x * Time.deltaTime);
-                        transform.localRotation = Quaternion.Lerp(transform.localRotation, new Quaternion(0, 0, 0, 0), SmoothPosRot.y * Time.deltaTime);
+                        transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.identity, SmoothPosRot.y * Time.deltaTime);
 
                         if (Vector3.Distance(transform.position, carSetup.car.SitPos.position) <= 0.15f)
                         {

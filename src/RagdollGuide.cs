@@ -53,9 +53,9 @@ public class RagdollGuide : MonoBehaviour {
             yzDrive.positionSpring = spring * Time.deltaTime;
             CG.angularYZDrive = yzDrive;
 
-            CG.angularXMotion = ConfigurableJointMotion.Locked;
-            CG.angularYMotion = ConfigurableJointMotion.Locked;
-            CG.angularZMotion = ConfigurableJointMotion.Locked;
+            CG.angularXMotion = ConfigurableJointMotion.Free;
+            CG.angularYMotion = ConfigurableJointMotion.Free;
+            CG.angularZMotion = ConfigurableJointMotion.Free;
         }
 
         for (int i = 0; i < playerParts.Length; i++)

@@ -78,6 +78,11 @@ public class NpcTests : World
         Assert.InRange(damage[0], 7, 15);
         Assert.InRange(damage[1], 7, 15);
         Assert.InRange(damage[2], 10, 15);
+        n.CancelInvoke("Attack1");
+        r.anim.Play("CrossPunch", 1);
+        n.AttackPlayer();
+        Host.Run(.3f);
+        Assert.True(n.IsInvoking("Attack1"));
     }
 
     [Fact]
@@ -169,7 +174,7 @@ public class NpcTests : World
         Assert.True(Quaternion.Angle(Quaternion.Euler(30, 0, 0), chest.targetRotation) < .1f);
         Assert.Equal(guide.spring * Time.deltaTime, chest.angularXDrive.positionSpring, 3);
         Assert.Equal(guide.spring * Time.deltaTime, chest.angularYZDrive.positionSpring, 3);
-        Assert.Equal(ConfigurableJointMotion.Locked, chest.angularYMotion);
+        Assert.Equal(ConfigurableJointMotion.Free, chest.angularYMotion);
     }
 
     [Fact]

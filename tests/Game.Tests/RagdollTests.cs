@@ -22,6 +22,7 @@ public class RagdollTests : World
     public void FallRagdollsThenTheStillBodyStandsUpAndControlReturns()
     {
         PlayerRig r = Rig.Ready();
+        r.player.weapons[0] = null;
         Drop(r, 20);
         Host.Frame();
         Assert.True(r.player.loseControl);

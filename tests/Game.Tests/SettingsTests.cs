@@ -3,6 +3,9 @@ using UnityEngine.UI;
 using UnityStandardAssets.Utility;
 using Xunit;
 
+// The slider change event as the scene wires it: it fires while the menu starts, before any Update.
+public class SliderChanged : MonoBehaviour { public System.Action handler; void Start() => handler(); }
+
 public class SettingsTests : World
 {
     static T Ui<T>(string name) where T : Component => new GameObject(name, typeof(RectTransform)).AddComponent<T>();
@@ -104,7 +107,9 @@ public class SettingsTests : World
     public void SliderValuesAreSavedOnlyAfterTheFirstSecond(string handler, string key)
     {
         MenuSettings s = Build();
+        s.gameObject.AddComponent<SliderChanged>().handler = () => typeof(MenuSettings).GetMethod(handler).Invoke(s, null);
         Host.Run(0.5f);
+        Assert.Equal((1280, 720), (Screen.width, Screen.height));
         float before = PlayerPrefs.GetFloat(key);
         Slider slider = key == "mouse" ? s.MouseSensitiveSlider : key == "SD" ? s.ShadowDistanceSlider : s.ResolutionSlider;
         slider.value = 1;

@@ -106,6 +106,7 @@ public class WeaponTests : World
         Assert.Equal(health, r.player.Health, 2);
         Assert.Equal(health < 50, r.player.loseControl);
         Assert.Equal(health == 0, r.player.died);
+        Assert.Equal(distance < 6.7f, r.bones[1].velocity.y > 10);
     }
 
     static CarImpact Car(PlayerRig r, float z)
