@@ -107,18 +107,19 @@ public class SettingsTests : World
     public void SliderValuesAreSavedOnlyAfterTheFirstSecond(string handler, string key)
     {
         MenuSettings s = Build();
-        s.gameObject.AddComponent<SliderChanged>().handler = () => typeof(MenuSettings).GetMethod(handler).Invoke(s, null);
+        System.Action changed = () => typeof(MenuSettings).GetMethod(handler).Invoke(s, null);
+        s.gameObject.AddComponent<SliderChanged>().handler = changed;
         Host.Run(0.5f);
         Assert.Equal((1280, 720), (Screen.width, Screen.height));
         float before = PlayerPrefs.GetFloat(key);
         Slider slider = key == "mouse" ? s.MouseSensitiveSlider : key == "SD" ? s.ShadowDistanceSlider : s.ResolutionSlider;
         slider.value = 1;
         if (key == "SD") slider.value = 40;
-        typeof(MenuSettings).GetMethod(handler).Invoke(s, null);
+        changed();
         Assert.Equal(before, PlayerPrefs.GetFloat(key));
         if (key == "resolution") Assert.Equal((1280, 720), (Screen.width, Screen.height));
         Host.Run(1f);
-        typeof(MenuSettings).GetMethod(handler).Invoke(s, null);
+        changed();
         Assert.Equal(slider.value, PlayerPrefs.GetFloat(key));
     }
 
