@@ -115,15 +115,15 @@ public class ActiveRagdoll : MonoBehaviour
         {
             foreach (ConfigurableJoint cj in playerParts)
             {
-                JointDrive positionSpring = cj.angularXDrive;
+                JointDrive xDrive = cj.angularXDrive;
                 // Scaled by frame time, e.g. a spring of 2000 over a 0.016 s frame gives a drive
                 // of 32.
-                positionSpring.positionSpring = spring * Time.deltaTime;
-                cj.angularXDrive = positionSpring;
+                xDrive.positionSpring = spring * Time.deltaTime;
+                cj.angularXDrive = xDrive;
 
-                JointDrive positionSpring2 = cj.angularYZDrive;
-                positionSpring2.positionSpring = spring * Time.deltaTime;
-                cj.angularYZDrive = positionSpring2;
+                JointDrive yzDrive = cj.angularYZDrive;
+                yzDrive.positionSpring = spring * Time.deltaTime;
+                cj.angularYZDrive = yzDrive;
             }
 
             for (int i = 0; i < playerParts.Length; i++)
@@ -190,13 +190,13 @@ public class ActiveRagdoll : MonoBehaviour
     public void LateUpdate()
     {
 
-        JointDrive positionSpring = Head.angularXDrive;
-        positionSpring.positionSpring = HeadSpring;
-        Head.angularXDrive = positionSpring;
+        JointDrive xDrive = Head.angularXDrive;
+        xDrive.positionSpring = HeadSpring;
+        Head.angularXDrive = xDrive;
 
-        JointDrive positionSpring2 = Head.angularYZDrive;
-        positionSpring2.positionSpring = HeadSpring;
-        Head.angularYZDrive = positionSpring2;
+        JointDrive yzDrive = Head.angularYZDrive;
+        yzDrive.positionSpring = HeadSpring;
+        Head.angularYZDrive = yzDrive;
 
 
     }
@@ -382,13 +382,13 @@ public class ActiveRagdoll : MonoBehaviour
             }
         }
 
-        JointDrive positionSpring = Head.angularXDrive;
-        positionSpring.positionSpring = HeadSpring;
-        Head.angularXDrive = positionSpring;
+        JointDrive xDrive = Head.angularXDrive;
+        xDrive.positionSpring = HeadSpring;
+        Head.angularXDrive = xDrive;
 
-        JointDrive positionSpring2 = Head.angularYZDrive;
-        positionSpring2.positionSpring = HeadSpring;
-        Head.angularYZDrive = positionSpring2;
+        JointDrive yzDrive = Head.angularYZDrive;
+        yzDrive.positionSpring = HeadSpring;
+        Head.angularYZDrive = yzDrive;
 
 
         // Layer indices 1 (duck) and 3 (struggle) must match the Animator's layer order.
@@ -416,21 +416,21 @@ public class ActiveRagdoll : MonoBehaviour
             if (cj.name.Contains("UpLeg"))
             {
 
-                var jointXDrive = cj.lowAngularXLimit;
-                jointXDrive.limit = -70;
-                cj.lowAngularXLimit = jointXDrive;
+                var lowXLimit = cj.lowAngularXLimit;
+                lowXLimit.limit = -70;
+                cj.lowAngularXLimit = lowXLimit;
 
-                var jointXDrive2 = cj.highAngularXLimit;
-                jointXDrive2.limit = 45;
-                cj.highAngularXLimit = jointXDrive2;
+                var highXLimit = cj.highAngularXLimit;
+                highXLimit.limit = 45;
+                cj.highAngularXLimit = highXLimit;
 
-                var jointXDrive3 = cj.angularYLimit;
-                jointXDrive3.limit = 25;
-                cj.angularYLimit = jointXDrive3;
+                var yLimit = cj.angularYLimit;
+                yLimit.limit = 25;
+                cj.angularYLimit = yLimit;
 
-                var jointXDrive4 = cj.angularZLimit;
-                jointXDrive4.limit = 30;
-                cj.angularZLimit = jointXDrive4;
+                var zLimit = cj.angularZLimit;
+                zLimit.limit = 30;
+                cj.angularZLimit = zLimit;
 
 
             }
@@ -438,21 +438,21 @@ public class ActiveRagdoll : MonoBehaviour
             if (cj.name.Contains("LeftLeg") || cj.name.Contains("RightLeg"))
             {
 
-                var jointXDrive = cj.lowAngularXLimit;
-                jointXDrive.limit = -5;
-                cj.lowAngularXLimit = jointXDrive;
+                var lowXLimit = cj.lowAngularXLimit;
+                lowXLimit.limit = -5;
+                cj.lowAngularXLimit = lowXLimit;
 
-                var jointXDrive2 = cj.highAngularXLimit;
-                jointXDrive2.limit = 70;
-                cj.highAngularXLimit = jointXDrive2;
+                var highXLimit = cj.highAngularXLimit;
+                highXLimit.limit = 70;
+                cj.highAngularXLimit = highXLimit;
 
-                var jointXDrive3 = cj.angularYLimit;
-                jointXDrive3.limit = 0f;
-                cj.angularYLimit = jointXDrive3;
+                var yLimit = cj.angularYLimit;
+                yLimit.limit = 0f;
+                cj.angularYLimit = yLimit;
 
-                var jointXDrive4 = cj.angularZLimit;
-                jointXDrive4.limit = 5;
-                cj.angularZLimit = jointXDrive4;
+                var zLimit = cj.angularZLimit;
+                zLimit.limit = 5;
+                cj.angularZLimit = zLimit;
 
             }
 
@@ -460,79 +460,79 @@ public class ActiveRagdoll : MonoBehaviour
             // Exact match, so other bones whose names contain Spine keep free limits here.
             if (cj.name == "mixamorig:Spine")
             {
-                var jointXDrive = cj.lowAngularXLimit;
-                jointXDrive.limit = -70;
-                cj.lowAngularXLimit = jointXDrive;
+                var lowXLimit = cj.lowAngularXLimit;
+                lowXLimit.limit = -70;
+                cj.lowAngularXLimit = lowXLimit;
 
-                var jointXDrive2 = cj.highAngularXLimit;
-                jointXDrive2.limit = 25;
-                cj.highAngularXLimit = jointXDrive2;
+                var highXLimit = cj.highAngularXLimit;
+                highXLimit.limit = 25;
+                cj.highAngularXLimit = highXLimit;
 
-                var jointXDrive3 = cj.angularYLimit;
-                jointXDrive3.limit = 25f;
-                cj.angularYLimit = jointXDrive3;
+                var yLimit = cj.angularYLimit;
+                yLimit.limit = 25f;
+                cj.angularYLimit = yLimit;
 
-                var jointXDrive4 = cj.angularZLimit;
-                jointXDrive4.limit = 25f;
-                cj.angularZLimit = jointXDrive4;
+                var zLimit = cj.angularZLimit;
+                zLimit.limit = 25f;
+                cj.angularZLimit = zLimit;
             }
 
             if (cj.name.Contains("Arm"))
             {
-                var jointXDrive = cj.lowAngularXLimit;
-                jointXDrive.limit = -45;
-                cj.lowAngularXLimit = jointXDrive;
+                var lowXLimit = cj.lowAngularXLimit;
+                lowXLimit.limit = -45;
+                cj.lowAngularXLimit = lowXLimit;
 
-                var jointXDrive2 = cj.highAngularXLimit;
-                jointXDrive2.limit = 90;
-                cj.highAngularXLimit = jointXDrive2;
+                var highXLimit = cj.highAngularXLimit;
+                highXLimit.limit = 90;
+                cj.highAngularXLimit = highXLimit;
 
-                var jointXDrive3 = cj.angularYLimit;
-                jointXDrive3.limit = 45;
-                cj.angularYLimit = jointXDrive3;
+                var yLimit = cj.angularYLimit;
+                yLimit.limit = 45;
+                cj.angularYLimit = yLimit;
 
-                var jointXDrive4 = cj.angularZLimit;
-                jointXDrive4.limit = 45;
-                cj.angularZLimit = jointXDrive4;
+                var zLimit = cj.angularZLimit;
+                zLimit.limit = 45;
+                cj.angularZLimit = zLimit;
             }
             // Must stay after the Arm block: ForeArm names also contain "Arm", and this block
             // overrides those values.
             if (cj.name.Contains("ForeArm"))
             {
-                var jointXDrive = cj.lowAngularXLimit;
-                jointXDrive.limit = -80;
-                cj.lowAngularXLimit = jointXDrive;
+                var lowXLimit = cj.lowAngularXLimit;
+                lowXLimit.limit = -80;
+                cj.lowAngularXLimit = lowXLimit;
 
-                var jointXDrive2 = cj.highAngularXLimit;
-                jointXDrive2.limit = 10;
-                cj.highAngularXLimit = jointXDrive2;
+                var highXLimit = cj.highAngularXLimit;
+                highXLimit.limit = 10;
+                cj.highAngularXLimit = highXLimit;
 
-                var jointXDrive3 = cj.angularYLimit;
-                jointXDrive3.limit = 10;
-                cj.angularYLimit = jointXDrive3;
+                var yLimit = cj.angularYLimit;
+                yLimit.limit = 10;
+                cj.angularYLimit = yLimit;
 
-                var jointXDrive4 = cj.angularZLimit;
-                jointXDrive4.limit = 10;
-                cj.angularZLimit = jointXDrive4;
+                var zLimit = cj.angularZLimit;
+                zLimit.limit = 10;
+                cj.angularZLimit = zLimit;
             }
 
             if (cj.name.Contains("Head"))
             {
-                var jointXDrive = cj.lowAngularXLimit;
-                jointXDrive.limit = -30;
-                cj.lowAngularXLimit = jointXDrive;
+                var lowXLimit = cj.lowAngularXLimit;
+                lowXLimit.limit = -30;
+                cj.lowAngularXLimit = lowXLimit;
 
-                var jointXDrive2 = cj.highAngularXLimit;
-                jointXDrive2.limit = 30;
-                cj.highAngularXLimit = jointXDrive2;
+                var highXLimit = cj.highAngularXLimit;
+                highXLimit.limit = 30;
+                cj.highAngularXLimit = highXLimit;
 
-                var jointXDrive3 = cj.angularYLimit;
-                jointXDrive3.limit = 0;
-                cj.angularYLimit = jointXDrive3;
+                var yLimit = cj.angularYLimit;
+                yLimit.limit = 0;
+                cj.angularYLimit = yLimit;
 
-                var jointXDrive4 = cj.angularZLimit;
-                jointXDrive4.limit = 30;
-                cj.angularZLimit = jointXDrive4;
+                var zLimit = cj.angularZLimit;
+                zLimit.limit = 30;
+                cj.angularZLimit = zLimit;
             }
         }
     }
