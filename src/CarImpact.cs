@@ -32,7 +32,7 @@ public class CarImpact : MonoBehaviour
     public float ExplodeRadius;
     public float ExplotionForce;
     public float ExplotionPerFrame = 0.2f;
-    private float ExPl;
+    private float blastTimer;
     public GameObject TyreFire;
     public GameObject NormalMesh;
     public GameObject ExplodeMesh;
@@ -47,17 +47,17 @@ public class CarImpact : MonoBehaviour
     {
         SmokeParticles.SetActive(false);
         player = GameObject.FindGameObjectWithTag("Player");
-        // Starting above ExplotionPerFrame keeps the blast window in Update shut until ExPl is
-        // reset to 0 at detonation.
-        ExPl=ExplotionPerFrame+1;
+        // Starting above ExplotionPerFrame keeps the blast window in Update shut until blastTimer
+        // is reset to 0 at detonation.
+        blastTimer=ExplotionPerFrame+1;
     }
 
     // Update is called once per frame
     void Update()
     {
-        // ExPl counts seconds since detonation. ExplodeNow runs every frame while it is at most
-        // ExplotionPerFrame, so 0.2 s is about 12 frames at 60 fps.
-        ExPl+= Time.deltaTime;
+        // blastTimer counts seconds since detonation. ExplodeNow runs every frame while it is at
+        // most ExplotionPerFrame, so 0.2 s is about 12 frames at 60 fps.
+        blastTimer+= Time.deltaTime;
         if(car.car && car.car.enabled)
         {
             currentSpeed = car.car.CurrentSpeed/1.5f;
@@ -69,7 +69,7 @@ public class CarImpact : MonoBehaviour
             currentSpeed = 0;
         }
         
-        if(ExPl<= ExplotionPerFrame)
+        if(blastTimer<= ExplotionPerFrame)
         {
             ExplodeNow();
         }
@@ -108,7 +108,7 @@ public class CarImpact : MonoBehaviour
                 }//disable these components accordingly
                 GetComponent<CarComponents>().enabled = false;
                 // Opens the blast window checked above.
-                ExPl = 0;
+                blastTimer = 0;
             }
         }
     }

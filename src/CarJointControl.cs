@@ -11,7 +11,7 @@ public class CarJointControl : MonoBehaviour
     public bool Door;
     public bool ForceDoorOpen;
     public Vector2 MinMaxValue;
-    float c, b;
+    float swingAngle, motionCloseAngle;
     float CarMagnitude;
     public float Dump = 10;
     bool doorOnce;
@@ -31,23 +31,23 @@ public class CarJointControl : MonoBehaviour
             if (ForceDoorOpen == true)
             {
 
-                c = Mathf.Lerp(c, MinMaxValue.y, Dump * Time.deltaTime);
-                transform.localEulerAngles = new Vector3(0, 0, c);//open door
+                swingAngle = Mathf.Lerp(swingAngle, MinMaxValue.y, Dump * Time.deltaTime);
+                transform.localEulerAngles = new Vector3(0, 0, swingAngle);//open door
                 // The 0.015 margin ends the swing, since a lerp never lands exactly on its target.
-                if (c >= MinMaxValue.y - 0.015f)
+                if (swingAngle >= MinMaxValue.y - 0.015f)
                 {
                     ForceDoorOpen = false;
-                    b = c;
+                    motionCloseAngle = swingAngle;
                 }
             }
             else if (CarMagnitude > 2)
             {
-                b = Mathf.Lerp(b, MinMaxValue.x, (Dump / 4) * (CarMagnitude / 2) * Time.deltaTime);// close door
-                transform.localEulerAngles = new Vector3(0, 0, b);
+                motionCloseAngle = Mathf.Lerp(motionCloseAngle, MinMaxValue.x, (Dump / 4) * (CarMagnitude / 2) * Time.deltaTime);// close door
+                transform.localEulerAngles = new Vector3(0, 0, motionCloseAngle);
                 if (transform.localEulerAngles.z <= MinMaxValue.x + 0.5f)
                 {
                     Door = false;
-                    c = MinMaxValue.x;
+                    swingAngle = MinMaxValue.x;
                 }
             }
 
@@ -61,14 +61,14 @@ public class CarJointControl : MonoBehaviour
         }
         else
         {
-            c = Mathf.Lerp(c, MinMaxValue.x, Dump * Time.deltaTime);
+            swingAngle = Mathf.Lerp(swingAngle, MinMaxValue.x, Dump * Time.deltaTime);
             if (transform.localEulerAngles.z <= MinMaxValue.x + 0.1f)
             {
                 transform.localEulerAngles = new Vector3(0, 0, MinMaxValue.x);
             }
             else
             {
-                transform.localEulerAngles = new Vector3(0, 0, c);
+                transform.localEulerAngles = new Vector3(0, 0, swingAngle);
             }
 
             // The close sound plays once the door is within 5.5 degrees of shut.

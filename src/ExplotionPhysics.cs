@@ -8,7 +8,7 @@ public class ExplotionPhysics : MonoBehaviour
 {
     GameObject player;
     bool ExOnce = false;
-    float ExPl;
+    float blastTimer;
     public float DefaultForce;//touching the explosion
 
     [Space()]//Explotion
@@ -24,15 +24,15 @@ public class ExplotionPhysics : MonoBehaviour
         player = GameObject.FindGameObjectWithTag("Player");
         // Unlike CarImpact, the window opens at once. The blast acts for ExplotionPerFrame seconds
         // from the first frame, about 12 frames for 0.2 s at 60 fps.
-        ExPl = 0;
+        blastTimer = 0;
     }
 
     // Update is called once per frame
     void Update()
     {
-        if (ExPl <= ExplotionPerFrame)
+        if (blastTimer <= ExplotionPerFrame)
         {
-            ExPl += Time.deltaTime;
+            blastTimer += Time.deltaTime;
             ExplodeNow();
         }
             

@@ -15,7 +15,7 @@ public class Menu : MonoBehaviour
     //Menu Sound
     public AudioSource MenuSound;
 
-    private bool menumuc;
+    private bool playMenuMusic;
 
     public GameObject[] BackButtonCutObjects;
     public GameObject StartMission;
@@ -99,7 +99,7 @@ public class Menu : MonoBehaviour
                 r.localScale = r.localScale + Vector3.one * SizeIncreaseSpeed * Time.deltaTime;
             }
 
-            if (menumuc)
+            if (playMenuMusic)
             {
                 if(MenuSound.isPlaying == false)
                 MenuSound.Play();
@@ -205,7 +205,7 @@ public class Menu : MonoBehaviour
 
     public void LoadScene(string SceneName)
     {
-        menumuc = false;
+        playMenuMusic = false;
         MenuSound.Stop();
 
         scenename = SceneName;
@@ -265,7 +265,7 @@ public class Menu : MonoBehaviour
         I4.gameObject.SetActive(false);
         I5.gameObject.SetActive(false);
         I6.gameObject.SetActive(false);
-        menumuc = true;
+        playMenuMusic = true;
         MenuSound.Play();
     }
 }

@@ -37,10 +37,10 @@ public class Mission : MonoBehaviour
     [Space]
     public AudioSource[] OffAudios;
 
-    bool l1, l2;
-    bool ss1;
+    bool sceneStarted, completionArmed;
+    bool cutsceneStarted;
 
-    float tm, tt;
+    float tm, arrivalTimer;
 
     void Start()
     {
@@ -57,7 +57,7 @@ public class Mission : MonoBehaviour
         tm = timer + 0.1f;
     }
 
-    bool tm21;
+    bool secondLinePlayed;
     void Update()
     {
         if (tm > timer)
@@ -69,14 +69,14 @@ public class Mission : MonoBehaviour
         float dist = Vector3.Distance(Destination.position, new Vector3(player.transform.position.x,
          Destination.position.y, player.transform.position.z));
 
-        // Route state 12 is set on reaching StartRoute and starts the arrival sequence. tt
-        // measures the time since then.
+        // Route state 12 is set on reaching StartRoute and starts the arrival sequence.
+        // arrivalTimer measures the time since then.
         if (m1Route >= 12)
         {
 
 
 
-            tt += Time.deltaTime;
+            arrivalTimer += Time.deltaTime;
 
             foreach (AudioSource a in OffAudios)
             {
@@ -85,9 +85,9 @@ public class Mission : MonoBehaviour
 
             // One-time switch to the cutscene camera. Car control and engine audio are turned off
             // and the car's own audio is muted to 0.05.
-            if (!ss1)
+            if (!cutsceneStarted)
             {
-                ss1 = true;
+                cutsceneStarted = true;
                 player.camControl.transform.gameObject.SetActive(false);
                 ThisIsTheMansionCamera.gameObject.SetActive(true);
                 ThisIsTheMantion.Play();
@@ -97,17 +97,17 @@ public class Mission : MonoBehaviour
                 Car.GetComponent<AudioSource>().volume = 0.05f;
             }
             // Second voice line starts 2 seconds after arrival, once.
-            if (!tm21 && tt > 2)
+            if (!secondLinePlayed && arrivalTimer > 2)
             {
-                tm21 = true;
+                secondLinePlayed = true;
                 ThisIsTemporary.Play();
             }
 
-            // Completion fires once, 7 seconds after arrival. l2 is re-armed only while the route
-            // state is below 12.
-            if (l2 && tt > 7)
+            // Completion fires once, 7 seconds after arrival. completionArmed is set again only
+            // while the route state is below 12.
+            if (completionArmed && arrivalTimer > 7)
             {
-                l2 = false;
+                completionArmed = false;
                 PlayerCanvas.Fade = true;
                 NotiCanvas.Fade = false;
 
@@ -124,8 +124,8 @@ public class Mission : MonoBehaviour
         }
         else
         {
-            l2 = true;
-            ss1 = false;
+            completionArmed = true;
+            cutsceneStarted = false;
         }
 
         tm += Time.deltaTime;
@@ -147,9 +147,9 @@ public class Mission : MonoBehaviour
 
         // Runs once when the scene appears. Player and car are unparented, then driving is enabled
         // 0.5 s later by method name, so renaming drive breaks this call.
-        if (!l1 && Sene.activeSelf)
+        if (!sceneStarted && Sene.activeSelf)
         {
-            l1 = true;
+            sceneStarted = true;
             player.transform.SetParent(null);
             Car.SetParent(null);
             Invoke("drive", 0.5f);
@@ -170,28 +170,28 @@ public class Mission : MonoBehaviour
 
 
         // Bobs the arrow between about 2.5 and 3.5 units, moving 1 unit per second.
-        if (p)
+        if (arrowRising)
         {
-            g += Time.deltaTime;
-            if (g > 3.5f)
+            arrowHeight += Time.deltaTime;
+            if (arrowHeight > 3.5f)
             {
-                p = false;
+                arrowRising = false;
             }
         }
         else
         {
-            g -= Time.deltaTime;
-            if (g < 2.5f)
+            arrowHeight -= Time.deltaTime;
+            if (arrowHeight < 2.5f)
             {
-                p = true;
+                arrowRising = true;
             }
         }
 
-        Arrow.GetComponent<RectTransform>().anchoredPosition = new Vector3(0, g);
+        Arrow.GetComponent<RectTransform>().anchoredPosition = new Vector3(0, arrowHeight);
     }
 
-    float g;
-    bool p;
+    float arrowHeight;
+    bool arrowRising;
 
 
 

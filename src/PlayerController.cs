@@ -18,7 +18,7 @@ public class PlayerController : MonoBehaviour {
     public LayerMask GroundLayer;
 	private float joy;
     public float JumpHeight = 6;
-	private float runs = 0;
+	private float turnSpeed = 0;
     private float runTimer;
 	private float inputX;
 	private float inputY;
@@ -238,10 +238,10 @@ public class PlayerController : MonoBehaviour {
         }
         RagdollManager();//राग्डोल गर्ने प्रोसेस
 	}
-    float swt;
+    float weaponSwitchTimer;
     public void WeaponManager()
     {
-        swt += Time.deltaTime;
+        weaponSwitchTimer += Time.deltaTime;
         // An empty slot steps to the next slot, one step per frame, wrapping from 7 to 0; slot 0
         // is never skipped, so it is the fallback that ends the search.
         if (weapons[CurrentWeapon] == null)
@@ -282,7 +282,7 @@ public class PlayerController : MonoBehaviour {
         if (CnInputManager.GetButtonDown("Weapon"))
         {
             CurrentWeapon++;
-            swt = 0;
+            weaponSwitchTimer = 0;
             CancelInvoke("currentIco");
             // The icon refresh is delayed 0.5 s, and cancelling first means rapid presses show
             // only the last chosen slot.
@@ -307,7 +307,7 @@ public class PlayerController : MonoBehaviour {
             weapons[CurrentWeapon].gameObject.SetActive(true);
         }
         //rpg
-        if (CurrentWeapon == 7 && swt>1.3f)
+        if (CurrentWeapon == 7 && weaponSwitchTimer>1.3f)
         {
             if (!_anim.GetCurrentAnimatorStateInfo(RPGLayer).IsName("RPGIdle"))
             {
@@ -354,7 +354,7 @@ public class PlayerController : MonoBehaviour {
     public void ResetWeapon()
     {
         CurrentWeapon = 0;
-        swt = 0;
+        weaponSwitchTimer = 0;
         CancelInvoke("currentIco");
         Invoke("currentIco", 0.5f);
         _anim.CrossFade("RPGNull", 0.1f);
@@ -428,7 +428,7 @@ public class PlayerController : MonoBehaviour {
 
         // Aim toggles only 2 s after the last weapon switch, on the ground and with a weapon other
         // than slot 0.
-        if (swt>2 && _characterController.isGrounded && CurrentWeapon != 0&& CnInputManager.GetButtonDown("Aim"))
+        if (weaponSwitchTimer>2 && _characterController.isGrounded && CurrentWeapon != 0&& CnInputManager.GetButtonDown("Aim"))
         {
             isAiming = !isAiming;
         }
@@ -513,26 +513,26 @@ public class PlayerController : MonoBehaviour {
             // facing during jumps and falls.
             if (facingDir != Vector3.zero && moveDiraction.y == 0 && !isAiming && !isAngry)//यदि मुभमेन्ट भएओ भनेन रननिङ एवं रोटेट पनि हुने
             {
-                // The turn uses the rate from the previous frame, since runs is assigned only
-                // after this rotation is computed.
-                Quaternion m2 = Quaternion.RotateTowards(transform.rotation,Quaternion.LookRotation(moveDiraction),runs * Time.deltaTime);
+                // The turn uses the rate from the previous frame, since turnSpeed is assigned
+                // only after this rotation is computed.
+                Quaternion m2 = Quaternion.RotateTowards(transform.rotation,Quaternion.LookRotation(moveDiraction),turnSpeed * Time.deltaTime);
                 if (isRunning)
                 {
                     // Running turns slowly at 10 degrees per second; turn and skid states and
                     // swimming turn at 150, plain walking at 55.
-                    runs = 10;
+                    turnSpeed = 10;
                 }
                 else
                 {
                     if(_anim.GetCurrentAnimatorStateInfo(0).IsTag("Turn") || _anim.GetCurrentAnimatorStateInfo(0).IsTag("Skid"))
                     {
-                        runs = 150;
+                        turnSpeed = 150;
                     }
                     else
                     {
-                        runs = 55;
+                        turnSpeed = 55;
                     }
-                    if (isSwimming) { runs = 150; }
+                    if (isSwimming) { turnSpeed = 150; }
                 }
                 transform.rotation = m2;
             }
@@ -1075,10 +1075,10 @@ public class PlayerController : MonoBehaviour {
         }
         // Scheduled even when no jump starts, so the jump velocity used for a ragdoll may be
         // updated by a failed jump press.
-        Invoke(nameof(JJ), 0.055f);
+        Invoke(nameof(SaveJumpVelocity), 0.055f);
     }
 
-    void JJ()
+    void SaveJumpVelocity()
     {
         _lastJumpVel = _characterController.velocity;
     }
@@ -1094,7 +1094,7 @@ public class PlayerController : MonoBehaviour {
     bool ActionOnce;
 
     private float velocityTime = 0;
-    private bool standss;
+    private bool fallStarted;
     private void RagdollManager()//या हेल- रागडल- हाई स्पिड मा रागडल गरेकी छन् , उड्ने कुद्ने आदि 
     {
         // The jump flag clears only after 0.5 s of cooldown, so the frame of take-off, when
@@ -1204,9 +1204,9 @@ public class PlayerController : MonoBehaviour {
                     }
                     else
                     {
-                        // Airborne falls use the velocity sampled by JJ 0.055 s after the jump
-                        // started, not the current one, so the launch speed rather than the
-                        // falling speed drives the ragdoll.
+                        // Airborne falls use the velocity sampled by SaveJumpVelocity 0.055 s
+                        // after the jump started, not the current one, so the launch speed
+                        // rather than the falling speed drives the ragdoll.
                         rb.velocity = _lastJumpVel * 15f;
                     }
                 }
@@ -1226,11 +1226,11 @@ public class PlayerController : MonoBehaviour {
                 _characterController.enabled = false;
             }
 
-            // standss makes the crossfade to Walk and the stop of any pending get-up happen once
-            // per ragdoll episode; it is reset when control returns.
-            if (!standss)
+            // fallStarted makes the crossfade to Walk and the stop of any pending get-up happen
+            // once per ragdoll episode; it is reset when control returns.
+            if (!fallStarted)
             {
-                standss = true;
+                fallStarted = true;
                 StopCoroutine("StandUp");
                 _anim.CrossFade("Walk", 0.1f);
             }
@@ -1259,7 +1259,7 @@ public class PlayerController : MonoBehaviour {
         }
         else
         {
-            standss = false;
+            fallStarted = false;
         }
 
     }
