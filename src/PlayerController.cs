@@ -652,9 +652,7 @@ public class PlayerController : MonoBehaviour {
             }
         }
         _anim.SetBool("Run", isRunning);
-        Vector3 localizedVelocity = moveDiraction;
-        localizedVelocity = transform.InverseTransformDirection(localizedVelocity);
-        moveRelDiraction = localizedVelocity;
+        moveRelDiraction = transform.InverseTransformDirection(moveDiraction);
         if (moveDiraction != Vector3.zero)
         {
 
@@ -1284,8 +1282,7 @@ public class PlayerController : MonoBehaviour {
             {
                 _anim.CrossFade("StandFront", 0.01f, 0, 0);
             }
-            RagdollHelper _helper = GetComponent<RagdollHelper>();
-            _helper.ragdolled = false;
+            GetComponent<RagdollHelper>().ragdolled = false;
             standOnce = false;
             // loseControl stays true for another 0.1 s after the controller is re-enabled, so
             // loseOnce is cleared below before the wait, or RagdollManager would re-enter the

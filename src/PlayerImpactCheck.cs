@@ -95,7 +95,7 @@ public class PlayerImpactCheck : MonoBehaviour
                         if (!collision.transform.CompareTag("LoseControl") && !collision.transform.root.CompareTag("Vehicle"))
                         {
                             bloodFx = bloodPlanes[UnityEngine.Random.Range(0, bloodPlanes.Length)];
-                            GameObject blood = Instantiate(bloodFx, collision.contacts[i].point, Quaternion.identity) as GameObject;
+                            GameObject blood = Instantiate(bloodFx, collision.contacts[i].point, Quaternion.identity);
                             blood.transform.localRotation = Quaternion.LookRotation(-collision.contacts[i].normal);
                             // Forward is the reversed normal, so this moves the decal 0.05 units
                             // along the contact normal.
